@@ -2,15 +2,10 @@ using Kingdee.BOS;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.Core.Enums;
-using Kingdee.BOS.Core.List.PlugIn.Args;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.KDThread;
-using Kingdee.BOS.Log;
 using Kingdee.BOS.Orm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Orm.Metadata.EntityElement;
-using Kingdee.BOS.Util;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -50,11 +45,11 @@ namespace weltetra
         /// <returns></returns>
         public override ReportHeader GetReportHeaders(IRptParams filter)
         {
-            // The keys here must match the column aliases produced by the SQL in GetReportTitles,
+            // The keys here must match the column aliases produced by the SQL in GetYueFengSql,
             // because values are bound by name.
             ReportHeader header = new ReportHeader();
-            header.AddChild("DaQuMinChen", new LocaleValue("大区名称", base.Context.UserLocale.LCID), SqlStorageType.SqlVarchar);
-            header.AddChild("YueFeng", new LocaleValue("月份", base.Context.UserLocale.LCID), SqlStorageType.SqlVarchar);
+            header.AddChild("DaQuMinChen", new LocaleValue("大区名称", base.Context.UserLocale.LCID), SqlStorageType.Sqlvarchar);
+            header.AddChild("YueFeng", new LocaleValue("月份", base.Context.UserLocale.LCID), SqlStorageType.Sqlvarchar);
             header.AddChild("XiaoShouZhiBiao", new LocaleValue("当月指标", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             header.AddChild("XiaoShouEr", new LocaleValue("销售额", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             header.AddChild("XiaoShouChenBen", new LocaleValue("销售成本", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
@@ -97,9 +92,9 @@ namespace weltetra
         /// <returns></returns>
         public override ReportTitles GetReportTitles(IRptParams filter)
         {
-            // Besides the title values, this method also runs the monthly aggregation query,
-            // because the overall completion rate shown in the title depends on the same per-month
-            // data.
+            // Besides the title values, this method also runs the rate query over the per-month
+            // select of GetYueFengSql, because the overall completion rate shown in the title
+            // depends on the same per-month data.
             ReportTitles titles = new ReportTitles();
             string FDate = filter.FilterParameter.CustomFilter["FDate"].ToString();//开始时间
             string FDate1 = filter.FilterParameter.CustomFilter["FDate1"].ToString();//结束时间
@@ -113,7 +108,88 @@ namespace weltetra
             {
                 titles.AddTitle("F_PAEZ_Date1", FDate1);
             }
+            string IsNull = "";
 
+            string ShowText2 = GetYueFengSql(filter);
+            string ShowText3 = string.Empty;
+
+
+            if (ShowText2 != "")
+            {
+                // Overall completion rate = total net sales / total target * 100, formatted as
+                // text with "%". For example, a net of 950 against a target of 1000 gives
+                // "95.00%". A zero target total shows "100%" so the division never runs with a
+                // zero divisor. Rows without a region code or name are left out.
+                ShowText3 += String.Format(@"/*dialect*/  
+                                select
+                                case 
+                                when sum(XiaoShouZhiBiao) = 0   then '100%'    
+                                when sum(XiaoShouZhiBiao) <> 0  
+                                then CONVERT(varchar(10), cast( sum(ZuiZhongXiaoShouEr) / sum(XiaoShouZhiBiao) * 100 as numeric(38,2))) + '%' 
+                                end  as XiaoShouZhiBiaoWanChenLvHuiZong 
+                                from (           
+                                select 
+                                table5.XiaoShouZhiBiao  as  XiaoShouZhiBiao,
+                                ZuiZhongXiaoShouEr
+                                from({0})table5
+                                where 1=1 
+                                and  DaQuNeiMa is not null  and DaQuNeiMa <> '' 
+                                and  DaQuMinChen is not null   and DaQuMinChen <> '' 
+                                {1} ) table9", ShowText2,IsNull);
+
+
+
+
+
+
+            }
+            // This is only empty when no months were produced. In that case the completion-rate
+            // title is not added.
+            if (ShowText3 != "")
+            {
+                DataSet dsxiaoshou1 = DBUtils.ExecuteDataSet(base.Context, ShowText3);
+                // The aggregate select always returns exactly one row, even when no detail rows
+                // qualify, so row 0 can be read directly.
+                titles.AddTitle("F_PAEZ_Text", dsxiaoshou1.Tables[0].Rows[0][0].ToString());
+            }
+
+            return titles;
+        }
+
+        /// <summary>
+        /// 报表数据
+        /// </summary>
+        /// <param name="filter"></param>
+        /// <param name="tableName"></param>
+        public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
+        {
+            string ShowText2 = GetYueFengSql(filter);
+            string ShowText4 = string.Empty;
+            // sequence号 用于排序
+            KSQL_SEQ = string.Format(KSQL_SEQ, "DaQuMinChen");
+            // Rows without a region code or name are left out, as in the rate title, so the rate
+            // covers the rows shown. With no months ShowText4 stays empty and nothing is built.
+            if (ShowText2 != "")
+            {
+                ShowText4 += String.Format(@"/*dialect*/
+                                select *,{0} into {1}
+                                from({2})table5
+                                where 1=1 
+                                and  DaQuNeiMa is not null  and DaQuNeiMa <> '' 
+                                and  DaQuMinChen is not null   and DaQuMinChen <> '' 
+                                order by DaQuMinChen,YueFeng", KSQL_SEQ, tableName, ShowText2);
+            }
+            DBUtils.Execute(base.Context, ShowText4);
+        }
+
+        /// <summary>
+        /// 每月明细: one select per month of the range, joined by union all; empty when the range
+        /// has no month
+        /// </summary>
+        /// <param name="filter"></param>
+        /// <returns></returns>
+        private string GetYueFengSql(IRptParams filter)
+        {
             DynamicObject Filter = filter.FilterParameter.CustomFilter;
 
 
@@ -121,7 +197,6 @@ namespace weltetra
             // without this a quote in the filter value would break the statement.
             string startYear = Filter["FDate"].ToString().Replace("'", "''");
             string endYear = Filter["FDate1"].ToString().Replace("'", "''");
-            string IsNull = "";
 
             
 
@@ -141,12 +216,11 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startYear, endYear);
             DataSet dsDate = DBUtils.ExecuteDataSet(base.Context, GetYear);
 
             string ShowText2 = string.Empty;
-            string ShowText3 = string.Empty;
 
             string Year_Month = string.Empty;
 
 
-            // If there are no tables or no rows, ShowText2 stays empty and no rate title is added.
+            // If there are no tables or no rows, ShowText2 stays empty: no rows and no rate title.
             if (dsDate.Tables.Count > 0)
             {
                 for (int i = 0; i < dsDate.Tables[0].Rows.Count; i++)
@@ -252,44 +326,8 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startYear, endYear);
                 // newline, 10 in total) left by the last loop pass, so the unioned month queries
                 // form one valid select.
                 ShowText2 = ShowText2.Remove(ShowText2.Length - 10, 10);
-                // Overall completion rate = total net sales / total target * 100, formatted as
-                // text with "%". For example, a net of 950 against a target of 1000 gives
-                // "95.00%". A zero target total shows "100%" so the division never runs with a
-                // zero divisor. Rows without a region code or name are left out.
-                ShowText3 += String.Format(@"/*dialect*/  
-                                select
-                                case 
-                                when sum(XiaoShouZhiBiao) = 0   then '100%'    
-                                when sum(XiaoShouZhiBiao) <> 0  
-                                then CONVERT(varchar(10), cast( sum(ZuiZhongXiaoShouEr) / sum(XiaoShouZhiBiao) * 100 as numeric(38,2))) + '%' 
-                                end  as XiaoShouZhiBiaoWanChenLvHuiZong 
-                                from (           
-                                select 
-                                table5.XiaoShouZhiBiao  as  XiaoShouZhiBiao,
-                                ZuiZhongXiaoShouEr
-                                from({0})table5
-                                where 1=1 
-                                and  DaQuNeiMa is not null  and DaQuNeiMa <> '' 
-                                and  DaQuMinChen is not null   and DaQuMinChen <> '' 
-                                {1} ) table9", ShowText2,IsNull);
-
-
-
-
-
-
             }
-            // This is only empty when no months were produced. In that case the completion-rate
-            // title is not added.
-            if (ShowText3 != "")
-            {
-                DataSet dsxiaoshou1 = DBUtils.ExecuteDataSet(base.Context, ShowText3);
-                // The aggregate select always returns exactly one row, even when no detail rows
-                // qualify, so row 0 can be read directly.
-                titles.AddTitle("F_PAEZ_Text", dsxiaoshou1.Tables[0].Rows[0][0].ToString());
-            }
-
-            return titles;
+            return ShowText2;
         }
     }
 }

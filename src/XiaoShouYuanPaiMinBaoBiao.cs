@@ -8,14 +8,10 @@ using Kingdee.BOS.App;
 using Kingdee.BOS.Contracts.Report;
 using Kingdee.BOS.App.Data;
 using Kingdee.BOS.Core;
-using Kingdee.BOS.Core.List;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.FieldElement;
-using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Report;
-using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Orm.DataEntity;
-using Kingdee.BOS.Util;
 
 namespace weltetra
 {
@@ -149,7 +145,7 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", strsDate.Replace("'"
                                         XiaoShouZhiBiao, 
                                         XiaoShouEr,
                                         XiaoShouChenBen,
-                                        XiaoShouEr - XiaoShouChenBen-TuiHuoJinEr MaoLi, 
+                                        XiaoShouEr - XiaoShouChenBen-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end) MaoLi, 
                                         case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end as TuiHuoJinEr, 
                                         cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100) as  numeric(38,2)) as WanChenlv
                                         from(
