@@ -12,7 +12,7 @@ printf '[mysqld]\nlower-case-table-names=1\n' > /etc/mysql/mariadb.conf.d/99-wel
 if ! mariadb-admin ping --silent 2>/dev/null; then
   service mariadb start
 fi
-mariadb -e "CREATE DATABASE IF NOT EXISTS weltetra;
+mariadb -e "CREATE DATABASE IF NOT EXISTS weltetra CHARACTER SET utf8mb4;
 CREATE USER IF NOT EXISTS 'weltetra'@'localhost' IDENTIFIED BY 'weltetra';
 GRANT ALL ON weltetra.* TO 'weltetra'@'localhost';"
 mariadb weltetra < schema.sql
