@@ -9,7 +9,7 @@ if [ ! -x /usr/sbin/mariadbd ]; then
   DEBIAN_FRONTEND=noninteractive apt-get install -y mariadb-server
 fi
 printf '[mysqld]\nlower-case-table-names=1\n' > /etc/mysql/mariadb.conf.d/99-weltetra.cnf
-if ! mariadb-admin ping --silent 2>/dev/null; then
+if ! mariadb-admin ping >/dev/null 2>&1; then
   service mariadb start
 fi
 mariadb -e "CREATE DATABASE IF NOT EXISTS weltetra CHARACTER SET utf8mb4;
