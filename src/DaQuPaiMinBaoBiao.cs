@@ -96,10 +96,10 @@ namespace weltetra
             // select of GetYueFengSql, because the overall completion rate shown in the title
             // depends on the same per-month data.
             ReportTitles titles = new ReportTitles();
-            string FDate = filter.FilterParameter.CustomFilter["FDate"].ToString();//开始时间
-            string FDate1 = filter.FilterParameter.CustomFilter["FDate1"].ToString();//结束时间
-            // Date titles are only added when a value was chosen. The ToString calls above already
-            // need the filter fields to be non-null.
+            string FDate = Convert.ToString(filter.FilterParameter.CustomFilter["FDate"]);//开始时间
+            string FDate1 = Convert.ToString(filter.FilterParameter.CustomFilter["FDate1"]);//结束时间
+            // Date titles are only added when a value was chosen. Convert.ToString gives "" for a
+            // field left empty (null).
             if ((FDate != "") && (FDate != null))
             {
                 titles.AddTitle("F_PAEZ_Date", FDate);
@@ -195,8 +195,8 @@ namespace weltetra
 
             // Single quotes are doubled because the dates are pasted straight into SQL literals;
             // without this a quote in the filter value would break the statement.
-            string startYear = Filter["FDate"].ToString().Replace("'", "''");
-            string endYear = Filter["FDate1"].ToString().Replace("'", "''");
+            string startYear = Convert.ToString(Filter["FDate"]).Replace("'", "''");
+            string endYear = Convert.ToString(Filter["FDate1"]).Replace("'", "''");
 
             
 
@@ -245,7 +245,7 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startYear, endYear);
                                     case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end as TuiHuoJinEr,
                                     DaQuNeiMa2,
                                     XiaoShouEr -  (case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end) as ZuiZhongXiaoShouEr,
-                                    cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100)  as  numeric(38,2))  XiaoShouZhiBiaoWanChenLv 
+                                    case when XiaoShouZhiBiao = 0 then 100 else cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100)  as  numeric(38,2)) end  XiaoShouZhiBiaoWanChenLv 
                                     from (
                                     select 
                                     YueFeng,

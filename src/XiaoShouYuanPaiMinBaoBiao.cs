@@ -59,8 +59,7 @@ namespace weltetra
             header.AddChild("TuiHuoJinEr", new LocaleValue("退货金额", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             header.AddChild("ZuiZhongXiaoShouEr", new LocaleValue("最终销售额", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
             // A completion rate is (sales minus returns) divided by target, times 100. It is null
-            // when there is no target row. A target of exactly zero makes SQL Server raise a
-            // divide-by-zero error.
+            // when there is no target row, and 100 when the target is exactly zero, as in the title.
             header.AddChild("WanChenlv", new LocaleValue("当月指标完成率(%)", base.Context.UserLocale.LCID), SqlStorageType.SqlDecimal);
 
 
@@ -92,8 +91,8 @@ namespace weltetra
         public override void BuilderReportSqlAndTempTable(IRptParams filter, string tableName)
         {
             DynamicObject customParam = filter.FilterParameter.CustomFilter;
-            var strsDate = customParam["FDate"].ToString();
-            var strsDate1 = customParam["FDate1"].ToString();
+            var strsDate = Convert.ToString(customParam["FDate"]);
+            var strsDate1 = Convert.ToString(customParam["FDate1"]);
             var strsSQL1 = "";
             long salesmanId;
             long.TryParse(customParam["F_PAEZ_XiaoShouYuan_Id"].ToString(), out salesmanId);
@@ -147,7 +146,7 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", strsDate.Replace("'"
                                         XiaoShouChenBen,
                                         XiaoShouEr - XiaoShouChenBen-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end) MaoLi, 
                                         case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end as TuiHuoJinEr, 
-                                        cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100) as  numeric(38,2)) as WanChenlv
+                                        case when XiaoShouZhiBiao = 0 then 100 else cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100) as  numeric(38,2)) end as WanChenlv
                                         from(
                                         select    
                                         XiaoShouYuanName, 
@@ -277,8 +276,8 @@ left join T_BD_MATERIALGROUP on T_BD_MATERIALGROUP.fid=T_BD_MATERIALGROUP_L.fid 
         public override ReportTitles GetReportTitles(IRptParams filter)
         {
             ReportTitles reportTitles = new ReportTitles();
-            var strS = filter.FilterParameter.CustomFilter["FDate"].ToString();
-            var strS1 = filter.FilterParameter.CustomFilter["FDate1"].ToString();
+            var strS = Convert.ToString(filter.FilterParameter.CustomFilter["FDate"]);
+            var strS1 = Convert.ToString(filter.FilterParameter.CustomFilter["FDate1"]);
             long salesmanId;
             long.TryParse(filter.FilterParameter.CustomFilter["F_PAEZ_XiaoShouYuan_Id"].ToString(), out salesmanId);
             var strsSQL1 = "";
@@ -306,8 +305,8 @@ left join T_BD_MATERIALGROUP on T_BD_MATERIALGROUP.fid=T_BD_MATERIALGROUP_L.fid 
                 reportTitles.AddTitle("F_PAEZ_XiaoShouRuan", "所有");//销售员
             }
 
-            // ToString never returns null here, so in practice only the empty-string check has any
-            // effect.
+            // Convert.ToString never returns null, so in practice only the empty-string check has
+            // any effect.
             if (strS != "" && strS != null)
             {
                 reportTitles.AddTitle("F_PAEZ_Date", strS);//开始时间
@@ -323,8 +322,8 @@ left join T_BD_MATERIALGROUP on T_BD_MATERIALGROUP.fid=T_BD_MATERIALGROUP_L.fid 
             // The filter values are read again, and the same salesperson-name condition is built
             // as in BuilderReportSqlAndTempTable. It has to stay the same so the title rate covers
             // the same rows as the table.
-            var customParam = filter.FilterParameter.CustomFilter; var strsDate = customParam["FDate"].ToString();
-            var strsDate1 = customParam["FDate1"].ToString();
+            var customParam = filter.FilterParameter.CustomFilter; var strsDate = Convert.ToString(customParam["FDate"]);
+            var strsDate1 = Convert.ToString(customParam["FDate1"]);
             var strsSQL3 = "";
             if (customParam["F_PAEZ_XiaoShouYuan_Id"].ToString() != "0" && customParam["F_PAEZ_XiaoShouYuan_Id"].ToString() != "-1")
             {
@@ -367,7 +366,7 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", strsDate.Replace("'"
                                         XiaoShouChenBen,
                                         XiaoShouEr - XiaoShouChenBen MaoLi, 
                                         case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end as TuiHuoJinEr, 
-                                       cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100) as  numeric(38,2)) as WanChenlv
+                                       case when XiaoShouZhiBiao = 0 then 100 else cast(round(((XiaoShouEr-(case when TuiHuoJinEr is null then 0 else  TuiHuoJinEr end))/XiaoShouZhiBiao)*100,100) as  numeric(38,2)) end as WanChenlv
                                         from(
                                         select    
                                         XiaoShouYuanName, 

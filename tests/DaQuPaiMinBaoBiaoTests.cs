@@ -48,6 +48,25 @@ namespace weltetra.Tests
 
             Assert.Empty(lines);
             Assert.DoesNotContain(titles, t => t.Key == "F_PAEZ_Text");
+
+            // the host hands null for a date left empty
+            lines = Db.Lines("DaQuPaiMinBaoBiao", "2023-12-01", null, "0", out titles);
+
+            Assert.Empty(lines);
+            Assert.Equal(new Dictionary<string, string> { ["F_PAEZ_Date"] = "2023-12-01" }, titles);
+        }
+
+        [Fact]
+        public void ZeroTargetRatesHundred()
+        {
+            Db.Insert("PAEZ_t_Cust_Entry100054", 3, "2024-02-01");
+            Db.Insert("PAEZ_t_Cust_Entry100055", 4, 3, "R2", 0m);
+            Db.Sale(5, "2024-02-03", "R2", 0, 2, 1m, 50m, 0m);
+
+            var lines = Db.Lines("DaQuPaiMinBaoBiao", "2024-02-01", "2024-02-29", "0", out var titles);
+
+            Assert.Equal(new[] { "华南|2024-02|0.00|50.00|30.00|20.00|0.00|50.00|100.00" }, lines);
+            Assert.Contains(new KeyValuePair<string, string>("F_PAEZ_Text", "100%"), titles);
         }
     }
 }
