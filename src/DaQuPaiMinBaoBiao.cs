@@ -74,12 +74,12 @@ namespace weltetra
             // shown in the title.
             List<SummaryField> SummaryFields = new List<SummaryField>
             {
-                new SummaryField(string.Format("XiaoShouZhiBiao"), BOSEnums.Enu_SummaryType.SUM),
-                new SummaryField(string.Format("XiaoShouEr"), BOSEnums.Enu_SummaryType.SUM),
-                new SummaryField(string.Format("XiaoShouChenBen"), BOSEnums.Enu_SummaryType.SUM),
-                new SummaryField(string.Format("MaoLi"), BOSEnums.Enu_SummaryType.SUM),
-                new SummaryField(string.Format("TuiHuoJinEr"), BOSEnums.Enu_SummaryType.SUM),
-                new SummaryField(string.Format("ZuiZhongXiaoShouEr"), BOSEnums.Enu_SummaryType.SUM)
+                new SummaryField("XiaoShouZhiBiao", BOSEnums.Enu_SummaryType.SUM),
+                new SummaryField("XiaoShouEr", BOSEnums.Enu_SummaryType.SUM),
+                new SummaryField("XiaoShouChenBen", BOSEnums.Enu_SummaryType.SUM),
+                new SummaryField("MaoLi", BOSEnums.Enu_SummaryType.SUM),
+                new SummaryField("TuiHuoJinEr", BOSEnums.Enu_SummaryType.SUM),
+                new SummaryField("ZuiZhongXiaoShouEr", BOSEnums.Enu_SummaryType.SUM)
             };
             return SummaryFields;
         }

@@ -75,12 +75,12 @@ namespace weltetra
         public override List<SummaryField> GetSummaryColumnInfo(IRptParams filter)
         {
             var summaryCols = new List<Kingdee.BOS.Core.Report.SummaryField>();
-            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField(string.Format("XiaoShouZhiBiao"), Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
-            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField(string.Format("XiaoShouEr"), Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
-            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField(string.Format("XiaoShouChenBen"), Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
-            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField(string.Format("MaoLi"), Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
-            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField(string.Format("TuiHuoJinEr"), Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
-            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField(string.Format("ZuiZhongXiaoShouEr"), Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
+            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField("XiaoShouZhiBiao", Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
+            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField("XiaoShouEr", Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
+            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField("XiaoShouChenBen", Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
+            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField("MaoLi", Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
+            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField("TuiHuoJinEr", Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
+            summaryCols.Add(new Kingdee.BOS.Core.Report.SummaryField("ZuiZhongXiaoShouEr", Kingdee.BOS.Core.Enums.BOSEnums.Enu_SummaryType.SUM));
             return summaryCols;
         }
         /// <summary>
