@@ -284,7 +284,6 @@ left join T_BD_MATERIALGROUP on T_BD_MATERIALGROUP.fid=T_BD_MATERIALGROUP_L.fid 
             // Applied only when a salesperson is chosen. salesmanId is a parsed long, so only
             // digits reach the SQL.
             strsSQL1 = " and V_BD_SALESMAN_L.fid =" + salesmanId;
-            var strsSQL2 = "";
             if (filter.FilterParameter.CustomFilter["F_PAEZ_XiaoShouYuan_Id"].ToString() != "0" &&
                 filter.FilterParameter.CustomFilter["F_PAEZ_XiaoShouYuan_Id"].ToString() != "-1")
             {
