@@ -195,8 +195,8 @@ namespace weltetra
 
             // Single quotes are doubled because the dates are pasted straight into SQL literals;
             // without this a quote in the filter value would break the statement.
-            string startYear = Convert.ToString(Filter["FDate"]).Replace("'", "''");
-            string endYear = Convert.ToString(Filter["FDate1"]).Replace("'", "''");
+            string startDate = Convert.ToString(Filter["FDate"]).Replace("'", "''");
+            string endDate = Convert.ToString(Filter["FDate1"]).Replace("'", "''");
 
             
 
@@ -208,7 +208,7 @@ namespace weltetra
             string GetYear = String.Format(@"/*dialect*/
 select convert(varchar(7),DATEADD(month,number,'{0}'),120) AS Year_Month  
 from master.dbo.spt_values  
-where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startYear, endYear);
+where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startDate, endDate);
 
 
             // Each returned row is one month in "yyyy-MM" form, in ascending order. These rows
@@ -317,7 +317,7 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startYear, endYear);
                                     ) table3 on table3.DaQuNeiMa2 = table1.DaQuNeiMa 
 
                                     )table4
-                                    union all ", Year_Month, startYear, endYear);
+                                    union all ", Year_Month, startDate, endDate);
                 }
             }
             if (ShowText2 != "")
