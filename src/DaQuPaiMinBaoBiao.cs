@@ -322,9 +322,9 @@ where type='p' AND number <= DATEDIFF(month,'{0}','{1}') ", startDate, endDate);
             }
             if (ShowText2 != "")
             {
-                // Remove drops the trailing "union all " (9 characters plus the leading space or
-                // newline, 10 in total) left by the last loop pass, so the unioned month queries
-                // form one valid select.
+                // Remove drops the trailing "union all " (9 characters plus the trailing space, 10
+                // in total) left by the last loop pass, so the unioned month queries form one
+                // valid select.
                 ShowText2 = ShowText2.Remove(ShowText2.Length - 10, 10);
             }
             return ShowText2;

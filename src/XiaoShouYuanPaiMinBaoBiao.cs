@@ -236,7 +236,7 @@ left join T_BD_MATERIALGROUP on T_BD_MATERIALGROUP.fid=T_BD_MATERIALGROUP_L.fid 
                     if (txt1 != "")
                     {
 
-                        // Each month's SELECT ends in "union all " plus a trailing space, ten
+                        // Each month's SELECT ends in "union all" plus a trailing space, ten
                         // characters, so removing the last ten leaves the parts joined only by
                         // UNION ALL. If that literal suffix changes, this count must change with
                         // it.
